@@ -1,0 +1,110 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interactivity;
+using System.Windows.Threading;
+using GalaSoft.MvvmLight.Command;
+using MvvmLight2.ViewModel;
+using Telerik.Windows.Controls.DragDrop;
+using Xunit;
+
+namespace MvvmLight2.Tests
+{
+    public class JobTests
+    {
+        [Fact]
+        public void MainWindowShowsWelcomeSendsDragQueryToCommandAndCleansUpOnClose()
+        {
+            RunOnSta(() =>
+            {
+                App app = new App();
+                DoEvents(); // runs the App's start-up before it has a StartupUri, so that it opens no second window
+                app.InitializeComponent();
+                ViewModelLocator locator = (ViewModelLocator)app.Resources["Locator"];
+                MainViewModel main = locator.Main;
+                object received = null;
+                // The real command opens a modal message box.
+                main.Command = new RelayCommand<DragDropQueryEventArgs>(e => received = e, true);
+
+                MainWindow window = new MainWindow();
+                DoEvents(); // lets the window's bindings attach
+                TextBlock text = (TextBlock)((Grid)window.Content).Children[0];
+                Assert.Equal("Welcome to MVVM Light", text.Text);
+
+                DragDropQueryEventArgs args = new DragDropQueryEventArgs(RadDragAndDropManager.DragQueryEvent, new DragDropOptions { Source = text });
+                text.RaiseEvent(args);
+                Assert.Same(args, received);
+
+                window.Close();
+                Assert.NotSame(main, locator.Main);
+            });
+        }
+
+        [Theory]
+        [InlineData(true, "DragQuery", true)]
+        [InlineData(false, "DragQuery", true)]
+        [InlineData(true, "NoSuchEvent", false)]
+        public void TriggerRunsItsActionsOnTheNamedRoutedEvent(bool setBeforeAttach, string eventName, bool runs)
+        {
+            RunOnSta(() =>
+            {
+                TextBlock text = new TextBlock();
+                RecordingAction action = new RecordingAction();
+                DragDropQueryRoutedEventTrigger trigger = new DragDropQueryRoutedEventTrigger();
+                trigger.Actions.Add(action);
+                if (setBeforeAttach)
+                {
+                    trigger.EventOwnerType = typeof(RadDragAndDropManager);
+                    trigger.EventName = eventName;
+                }
+                Interaction.GetTriggers(text).Add(trigger);
+                if (!setBeforeAttach)
+                {
+                    trigger.EventOwnerType = typeof(RadDragAndDropManager);
+                    trigger.EventName = eventName;
+                }
+
+                DragDropQueryEventArgs args = new DragDropQueryEventArgs(RadDragAndDropManager.DragQueryEvent, new DragDropOptions { Source = text });
+                text.RaiseEvent(args);
+                Assert.Same(runs ? args : null, action.Parameter);
+            });
+        }
+
+        private class RecordingAction : TriggerAction<DependencyObject>
+        {
+            public object Parameter;
+
+            protected override void Invoke(object parameter)
+            {
+                Parameter = parameter;
+            }
+        }
+
+        private static void DoEvents()
+        {
+            Dispatcher.CurrentDispatcher.Invoke(() => { }, DispatcherPriority.Background);
+        }
+
+        /// <summary>
+        /// Runs the body on an STA thread, as WPF needs, and rethrows what it throws.
+        /// </summary>
+        private static void RunOnSta(Action body)
+        {
+            Exception error = null;
+            Thread thread = new Thread(() =>
+            {
+                try { body(); }
+                catch (Exception e) { error = e; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
+        }
+    }
+}
