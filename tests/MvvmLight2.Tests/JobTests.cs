@@ -54,17 +54,14 @@ namespace MvvmLight2.Tests
                 RecordingAction action = new RecordingAction();
                 DragDropQueryRoutedEventTrigger trigger = new DragDropQueryRoutedEventTrigger();
                 trigger.Actions.Add(action);
-                if (setBeforeAttach)
+                Action setNames = () =>
                 {
                     trigger.EventOwnerType = typeof(RadDragAndDropManager);
                     trigger.EventName = eventName;
-                }
+                };
+                if (setBeforeAttach) setNames();
                 Interaction.GetTriggers(text).Add(trigger);
-                if (!setBeforeAttach)
-                {
-                    trigger.EventOwnerType = typeof(RadDragAndDropManager);
-                    trigger.EventName = eventName;
-                }
+                if (!setBeforeAttach) setNames();
 
                 DragDropQueryEventArgs args = new DragDropQueryEventArgs(RadDragAndDropManager.DragQueryEvent, new DragDropOptions { Source = text });
                 text.RaiseEvent(args);
