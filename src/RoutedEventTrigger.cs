@@ -28,7 +28,7 @@ namespace MvvmLight2
         {
             RoutedEventTrigger<T> eventTrigger = o as RoutedEventTrigger<T>;
             // A subscription happens only once both EventName and EventOwnerType are set. Each
-            // later change of either property adds another handler, and none is ever removed.
+            // later change of either property replaces the handler.
             if ((eventTrigger != null) && eventTrigger.CanSubscribeToEvent()) 
             {
                 eventTrigger.SubscribeToEvent();
@@ -66,16 +66,36 @@ namespace MvvmLight2
             }
         }
 
+        protected override void OnDetaching()
+        {
+            UnsubscribeFromEvent();
+            base.OnDetaching();
+        }
+
         private bool CanSubscribeToEvent()
         {
             return (EventName != null)
                      && (EventOwnerType != null);
         }
 
+        private RoutedEvent subscribedEvent;
+        private Delegate subscribedHandler;
+
+        private void UnsubscribeFromEvent()
+        {
+            if (subscribedEvent != null)
+            {
+                ((UIElement)this.AssociatedObject).RemoveHandler(subscribedEvent, subscribedHandler);
+                subscribedEvent = null;
+            }
+        }
+
         protected virtual void SubscribeToEvent()
         {
+            UnsubscribeFromEvent();
+
             // Only events registered on EventOwnerType itself are searched, matched by exact,
-            // case-sensitive name. If nothing matches, the method does nothing.
+            // case-sensitive name. If nothing matches, no handler is added.
             RoutedEvent routedEvent = EventManager.GetRoutedEventsForOwner(EventOwnerType)
                                          .Where(c => c.Name == EventName).FirstOrDefault();
             if (routedEvent != null)
@@ -89,6 +109,8 @@ namespace MvvmLight2
                 if (this.AssociatedObject is UIElement)
                 {
                     ((UIElement)this.AssociatedObject).AddHandler(routedEvent, handler);
+                    subscribedEvent = routedEvent;
+                    subscribedHandler = handler;
                 }
             }
         }

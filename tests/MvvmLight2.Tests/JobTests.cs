@@ -43,10 +43,11 @@ namespace MvvmLight2.Tests
         }
 
         [Theory]
-        [InlineData(true, "DragQuery", true)]
-        [InlineData(false, "DragQuery", true)]
-        [InlineData(true, "NoSuchEvent", false)]
-        public void TriggerRunsItsActionsOnTheNamedRoutedEvent(bool setBeforeAttach, string eventName, bool runs)
+        [InlineData(true, "DragQuery", true, false)]
+        [InlineData(false, "DragQuery", true, false)]
+        [InlineData(true, "NoSuchEvent", false, false)]
+        [InlineData(true, "DragQuery", true, true)]
+        public void TriggerRunsItsActionsOnTheNamedRoutedEvent(bool setBeforeAttach, string eventName, bool runs, bool reattach)
         {
             RunOnSta(() =>
             {
@@ -62,20 +63,28 @@ namespace MvvmLight2.Tests
                 if (setBeforeAttach) setNames();
                 Interaction.GetTriggers(text).Add(trigger);
                 if (!setBeforeAttach) setNames();
+                if (reattach)
+                {
+                    Interaction.GetTriggers(text).Remove(trigger);
+                    Interaction.GetTriggers(text).Add(trigger);
+                }
 
                 DragDropQueryEventArgs args = new DragDropQueryEventArgs(RadDragAndDropManager.DragQueryEvent, new DragDropOptions { Source = text });
                 text.RaiseEvent(args);
                 Assert.Same(runs ? args : null, action.Parameter);
+                Assert.Equal(runs ? 1 : 0, action.Count);
             });
         }
 
         private class RecordingAction : TriggerAction<DependencyObject>
         {
             public object Parameter;
+            public int Count;
 
             protected override void Invoke(object parameter)
             {
                 Parameter = parameter;
+                Count++;
             }
         }
 
