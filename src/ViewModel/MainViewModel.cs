@@ -37,14 +37,14 @@ namespace MvvmLight2.ViewModel
             // In design mode no command is created, so Command stays null in the designer.
             if (!base.IsInDesignMode)
             {
-                this.Command = new RelayCommand<DragDropQueryEventArgs>(OnNext, OnCanNext);
+                this.Command = new RelayCommand<DragDropQueryEventArgs>(ShowDragSource, CanShowDragSource);
             }
         }
 
         /// <summary>
         /// Shows the drag source from the query options. A null argument would throw here.
         /// </summary>
-        private static void OnNext(DragDropQueryEventArgs e)
+        private static void ShowDragSource(DragDropQueryEventArgs e)
         {
             MessageBox.Show("Command Invoked! Drag Source: " + e.Options.Source);
         }
@@ -52,7 +52,7 @@ namespace MvvmLight2.ViewModel
         /// <summary>
         /// The command can always execute, whatever the drag query holds.
         /// </summary>
-        private static bool OnCanNext(DragDropQueryEventArgs e)
+        private static bool CanShowDragSource(DragDropQueryEventArgs e)
         {
             return true;
         }
