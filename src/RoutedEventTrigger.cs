@@ -100,10 +100,9 @@ namespace MvvmLight2
                                          .Where(c => c.Name == EventName).FirstOrDefault();
             if (routedEvent != null)
             {
-                Type handlerType = routedEvent.HandlerType;
                 // Binds OnEventInvoked to the event's own handler type. This throws if T does not
                 // fit that handler's signature.
-                Delegate handler = Delegate.CreateDelegate(handlerType, this, "OnEventInvoked");
+                Delegate handler = Delegate.CreateDelegate(routedEvent.HandlerType, this, "OnEventInvoked");
 
                 // Before attachment AssociatedObject is null, so no handler is added.
                 if (this.AssociatedObject is UIElement)
