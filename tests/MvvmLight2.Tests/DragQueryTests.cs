@@ -12,7 +12,7 @@ using Xunit;
 
 namespace MvvmLight2.Tests
 {
-    public class JobTests
+    public class DragQueryTests
     {
         [Fact]
         public void MainWindowShowsWelcomeSendsDragQueryToCommandAndCleansUpOnClose()
